@@ -1,0 +1,9 @@
+/// <summary>
+/// Marker only; the constructor takes a type and keeps nothing.
+/// </summary>
+public sealed class MonoPInvokeCallbackAttribute : System.Attribute
+{
+	public MonoPInvokeCallbackAttribute(System.Type type)
+	{
+	}
+}

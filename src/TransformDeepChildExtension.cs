@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public static class TransformDeepChildExtension {
+	/// <summary>
+	/// Depth-first search: checks direct children first, then each child's subtree, returning the
+	/// first match or null.
+	/// </summary>
+	public static Transform FindDeepChild(this Transform aParent, string aName) {
+		Transform result = aParent.Find(aName);
+		if (result != null)
+			return result;
+		foreach(Transform child in aParent)
+		{
+			result = child.FindDeepChild(aName);
+			if (result != null)
+				return result;
+		}
+		return null;
+	} 
+}
