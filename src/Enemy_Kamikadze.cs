@@ -1,4 +1,3 @@
-using Gamanimation;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 

@@ -1,0 +1,7 @@
+/// <summary>
+/// Element scale proportions of the older custom GUI.
+/// </summary>
+public enum CustomGUITextureProp
+{
+	small
+}
