@@ -25,7 +25,7 @@ namespace UnityEngine
 		static readonly List<string> sceneOrder = new List<string>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		static string pendingScene;
-		public static int frame;
+		public static int frame, loads;
 		public static string activeScene;
 		public static readonly List<string> errors = new List<string>();
 		public static bool quitRequested;
@@ -53,6 +53,7 @@ namespace UnityEngine
 		public static void LoadNow(string name)
 		{
 			pendingScene = null;
+			loads++;
 			foreach (GameObject g in Roots().Where(g => !g.kept).ToList()) DestroyNow(g);
 			destroyQueue.Clear();
 			activeScene = name;
