@@ -1,0 +1,55 @@
+// Starts the game through the host for a test, as the program does, on a fresh engine, a fresh
+// PlayerPrefs file and fresh stand-ins.
+using System;
+using System.IO;
+using System.Linq;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class Play
+{
+	public readonly Host host = new Host();
+	public readonly StringWriter printed = new StringWriter();
+	static readonly string prefs = Path.Combine(Path.GetTempPath(), "abd-tests-" + Environment.ProcessId + ".txt");
+
+	// keep: the saved progress of the last run stays (a second run).
+	public Play(string scene = "Enter", bool keep = false)
+	{
+		Engine.Reset();
+		MainMenu.gameStarted = MainMenu.locationChanged = MainMenu.companyFin = false;
+		FB.Reset();
+		StoreStandIn.prices = null;
+		StoreStandIn.paysPurchases = false;
+		PlayerPrefs.path = prefs;
+		PlayerPrefs.Reload();
+		if (!keep) PlayerPrefs.DeleteAll();
+		Console.SetOut(printed);
+		host.Boot(scene);
+	}
+
+	// Runs the commands; returns what they print.
+	public string Do(params string[] commands)
+	{
+		string output = string.Concat(commands.Select(host.Exec));
+		Assert.Empty(Engine.errors);
+		return output;
+	}
+
+	public string Show() { return host.Show(); }
+
+	public static Player Player { get { return global::Player.curPlayerInstance; } }
+
+	public static T Find<T>(string name) where T : Component { return Host.Control(name)?.GetComponent<T>(); }
+
+	// From the Enter scene to the map scene's buttons panel, the intro seen.
+	public Play ToButtons()
+	{
+		Do("click btn_Enter", "click btn_Start", "key", "wait 0.5", "key", "wait 4");
+		if (Host.Control("btn_LevelClose") != null) Do("click btn_LevelClose");
+		return this;
+	}
+}
