@@ -136,10 +136,12 @@ public class Host
 		{
 			// Text drawn fully transparent is not on the screen.
 			string text = g.GetComponent<Text>() is Text x && x.color.a > 0 ? x.text : g.GetComponent<TextMesh>() is TextMesh m && m.color.a > 0 ? m.text : null;
-			bool caption = g.name.StartsWith("lbl_") && g.transform.parent?.GetComponent<Selectable>() != null;
-			if (!string.IsNullOrEmpty(text) && !caption) sb.Append(g.name + ": " + text.Replace("\n", " | ") + "\n");
+			// Captions of controls are shown with the control; a panel scaled to nothing shows nothing.
+			bool caption = g.GetComponent<Selectable>() != null || g.name.StartsWith("lbl_") && g.transform.parent?.GetComponent<Selectable>() != null;
+			if (!string.IsNullOrEmpty(text) && !caption && g.transform.lossyScale.x != 0) sb.Append(g.name + ": " + text.Replace("\n", " | ") + "\n");
 			string name = g.transform.parent?.GetComponent<gui_ComboBox>() != null ? g.transform.parent.name + "/" + g.name : g.name;
-			string shown = g.transform.Find("lbl_" + g.name)?.GetComponent<Text>() is Text c && c.gameObject.activeSelf ? " \"" + c.text + "\"" : "";
+			Text own = g.GetComponent<Text>() ?? g.transform.Find("lbl_" + g.name)?.GetComponent<Text>();
+			string shown = own != null && own.gameObject.activeSelf ? " \"" + own.text + "\"" : "";
 			if (g.GetComponent<Button>() is Button b) controls.Add(name + shown + (b.interactable ? "" : " (disabled)"));
 			else if (g.GetComponent<Toggle>() is Toggle t) controls.Add(name + shown + (t.isOn ? " [x]" : " [ ]"));
 			else if (g.GetComponent<InputField>() is InputField f) controls.Add(name + " \"" + f.text + "\"");

@@ -16,8 +16,9 @@ public class Play
 	public readonly StringWriter printed = new StringWriter();
 	static readonly string prefs = Path.Combine(Path.GetTempPath(), "abd-tests-" + Environment.ProcessId + ".txt");
 
-	// keep: the saved progress of the last run stays (a second run).
-	public Play(string scene = "Enter", bool keep = false)
+	// keep: the saved progress of the last run stays (a second run); setup: the test's own calls
+	// on the stand-ins before the game starts.
+	public Play(string scene = "Enter", bool keep = false, Action setup = null)
 	{
 		Engine.Reset();
 		MainMenu.gameStarted = MainMenu.locationChanged = MainMenu.companyFin = false;
@@ -28,6 +29,7 @@ public class Play
 		PlayerPrefs.Reload();
 		if (!keep) PlayerPrefs.DeleteAll();
 		Console.SetOut(printed);
+		setup?.Invoke();
 		host.Boot(scene);
 	}
 
