@@ -4,40 +4,10 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 public class BattleTests
 {
-	public static GameOnLevel Game { get { return UnityEngine.Object.FindObjectOfType<GameOnLevel>(); } }
-
-	// A battle for a player set up by the test (saved, then loaded as the battle starts).
-	public static Play Battle(Action<Player> set = null)
-	{
-		new Play();
-		set?.Invoke(Play.Player);
-		Play play = new Play("GameOnLevel", keep: true);
-		// The player came through the main menu.
-		MainMenu.gameStarted = true;
-		return play;
-	}
-
-	public static string AimAt(Enemy e)
-	{
-		Vector3 s = Camera.main.WorldToScreenPoint(e.transform.position + new Vector3(0, 1, 0));
-		return "mouse " + s.x + " " + s.y;
-	}
-
-	// Kills every bug on the field the way a shot does, until the waves (and the boss) are over.
-	public static void KillWaves(Play play, bool boss = false)
-	{
-		for (int i = 0; i < 400 && !Host.Control("guiWinDefeat"); i++)
-		{
-			foreach (Enemy e in Game.Enemies.ToList())
-				if (boss || e != Game.bossEnemy) e.Hit(100000);
-			play.Do("wait 0.5");
-			if (!boss && Game.bossEnemy != null) return;
-		}
-	}
-
 	[Fact]
 	public void WavesComeAfterTwoSecondsAndShotsKillAndPay()
 	{
@@ -51,7 +21,7 @@ public class BattleTests
 		Assert.Contains("txt_Wave: WAVE:1/3", shown);
 		Assert.Contains("txt_Money: $100", shown);
 		Assert.Contains("txt_Life: 100", shown);
-		Assert.Single(UnityEngine.Object.FindObjectsOfType<Gun>().Where(g => !(g is Gun_LaserTower)));
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<Gun>(), g => !(g is Gun_LaserTower));
 		Assert.Single(UnityEngine.Object.FindObjectOfType<Gun>().barrel);
 
 		play.Do("wait 4");

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static BattleTests;
+using static Play;
 
 public class WeaponTests
 {
