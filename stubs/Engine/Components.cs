@@ -28,10 +28,9 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5;
-		public bool orthographic = true;
 		public static Camera main
 		{
-			get { return (Camera)Engine.SceneComponents(false).FirstOrDefault(c => c is Camera cam && cam.enabled && cam.tag == "MainCamera"); }
+			get { return (Camera)Engine.SceneComponents(false).FirstOrDefault(c => c is Camera cam && cam.enabled && cam.gameObject.tag == "MainCamera"); }
 		}
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public Vector3 WorldToScreenPoint(Vector3 p)
@@ -106,10 +105,8 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public bool mute, ignoreListenerVolume, ignoreListenerPause;
-		public float volume = 1;
 		[NonSerialized] public bool isPlaying;
-		[NonSerialized] public int plays;
-		public void Play() { isPlaying = true; plays++; }
+		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
 		public void Pause() { isPlaying = false; }
 		public void UnPause() { isPlaying = true; }
@@ -126,7 +123,6 @@ namespace UnityEngine
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha = 1;
-		public bool interactable = true;
 	}
 
 	// The states, transitions and events of an animator; the host gives them.
@@ -170,7 +166,6 @@ namespace UnityEngine
 
 		public static int StringToHash(string name) { return name.GetHashCode(); }
 		public void SetInteger(string name, int value) { values[StringToHash(name)] = value; }
-		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { values[id] = value ? 1 : 0; }
 		public void SetTrigger(string name) { triggers.Add(StringToHash(name)); }
 		public bool IsInTransition(int layer) { return false; }

@@ -91,7 +91,7 @@ namespace UnityEngine
 			foreach (Invocation i in invokes.ToArray())
 				if (Time.time >= i.time && invokes.Remove(i) && !i.owner.destroyed) Call(i.owner, i.method);
 			foreach (Routine r in routines.ToArray())
-				if (!r.done && frame >= r.resumeFrame && Time.time >= r.waitUntil && (r.waitFor == null || r.waitFor.routine == null)) Advance(r);
+				if (!r.done && frame >= r.resumeFrame && Time.time >= r.waitUntil) Advance(r);
 			routines.RemoveAll(r => r.done);
 			foreach (Component c in physical.ToArray())
 				if (c is Animator a && !a.destroyed && a.isActiveAndEnabled) a.Tick(Time.deltaTime);
@@ -249,10 +249,9 @@ namespace UnityEngine
 		class Routine
 		{
 			public MonoBehaviour owner;
-			public Stack<IEnumerator> stack = new Stack<IEnumerator>();
 			public int resumeFrame;
 			public float waitUntil;
-			public Coroutine handle, waitFor;
+			public Coroutine handle;
 			public bool done { get { return handle.routine == null; } }
 		}
 
@@ -266,41 +265,27 @@ namespace UnityEngine
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator e)
 		{
 			Routine r = new Routine { owner = owner, handle = new Coroutine { routine = e } };
-			r.stack.Push(e);
 			routines.Add(r);
 			Advance(r);
 			return r.handle;
 		}
 
+		// Runs the routine to its next yield: null or a number wait a frame, WaitForSeconds waits
+		// that much scaled time.
 		static void Advance(Routine r)
 		{
-			while (r.stack.Count > 0)
-			{
-				IEnumerator top = r.stack.Peek();
-				bool moved;
-				try { moved = top.MoveNext(); }
-				catch (Exception e) { Report(r.owner.GetType().Name + " coroutine", e); r.stack.Clear(); break; }
-				if (!moved) { r.stack.Pop(); continue; }
-				object y = top.Current;
-				r.resumeFrame = frame + 1;
-				r.waitUntil = 0;
-				r.waitFor = null;
-				if (y is WaitForSeconds w) r.waitUntil = Time.time + w.seconds;
-				else if (y is IEnumerator inner) { r.stack.Push(inner); continue; }
-				else if (y is Coroutine c) r.waitFor = c;
-				return;
-			}
-			r.handle.routine = null;
+			IEnumerator e = r.handle.routine;
+			bool moved;
+			try { moved = e.MoveNext(); }
+			catch (Exception x) { Report(r.owner.GetType().Name + " coroutine", x); moved = false; }
+			if (!moved) { r.handle.routine = null; return; }
+			r.resumeFrame = frame + 1;
+			r.waitUntil = e.Current is WaitForSeconds w ? Time.time + w.seconds : 0;
 		}
 
 		internal static void StopCoroutines(MonoBehaviour m)
 		{
 			foreach (Routine r in routines.Where(r => r.owner == (object)m)) r.handle.routine = null;
-		}
-
-		internal static void StopCoroutine(Coroutine c)
-		{
-			if (c != null) c.routine = null;
 		}
 
 		internal static void AddInvoke(MonoBehaviour m, string method, float time)
@@ -321,7 +306,7 @@ namespace UnityEngine
 	{
 		static readonly object Skip = new object();
 
-		public static Object Clone(Object original, bool place = false, Vector3 pos = default, Quaternion rot = default)
+		public static Object Clone(Object original)
 		{
 			GameObject src = original as GameObject ?? ((Component)original).gameObject;
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -329,7 +314,6 @@ namespace UnityEngine
 			foreach (KeyValuePair<object, object> p in map.ToList())
 				if (p.Key is Component) CopyFields(p.Key, p.Value, map, 0);
 			clone.name = src.name + "(Clone)";
-			if (place) { clone.transform.position = pos; clone.transform.rotation = rot; }
 			if (clone.activeInHierarchy && !clone.isPrefab && !Engine.loading) Engine.Wake(clone);
 			return (Object)map[original];
 		}

@@ -20,7 +20,6 @@ namespace UnityEngine.Events
 	{
 		List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void RemoveAllListeners() { calls.Clear(); }
 		public void Invoke() { foreach (UnityAction a in calls.ToList()) a(); }
 		internal override UnityEventBase Copy()
 		{
@@ -34,7 +33,6 @@ namespace UnityEngine.Events
 	{
 		List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-		public void RemoveAllListeners() { calls.Clear(); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in calls.ToList()) a(arg0); }
 		internal override UnityEventBase Copy()
 		{
@@ -59,10 +57,7 @@ namespace UnityEngine.UI
 		public float lineSpacing = 1;
 	}
 
-	public class Image : Graphic
-	{
-		public Sprite sprite;
-	}
+	public class Image : Graphic { }
 
 	public class Selectable : Behaviour
 	{

@@ -9,14 +9,13 @@ namespace Soomla.Store
 	public class MarketItem
 	{
 		public string ProductId, MarketDescription = "", MarketPriceAndCurrency = "";
-		public double Price;
 	}
 
 	public abstract class PurchaseType { }
 	public class PurchaseWithMarket : PurchaseType
 	{
 		public MarketItem MarketItem;
-		public PurchaseWithMarket(string productId, double price) { MarketItem = new MarketItem { ProductId = productId, Price = price }; }
+		public PurchaseWithMarket(string productId, double price) { MarketItem = new MarketItem { ProductId = productId }; }
 	}
 
 	public abstract class VirtualItem
