@@ -33,9 +33,29 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void BugsHitTheBaseWhichShowsItAndRepairsItself()
+	public void BulletsPushAndFatalShotsDouble()
 	{
-		Play play = Battle(p => p.SetPropLevel(p.GetPropByName("SelfRepair"), 2));
+		Play play = Battle();
+		play.Do("wait 6");
+		Enemy bug = Game.Enemies.First.Value;
+		float x = bug.transform.position.x;
+		bug.Hit(0, 2);
+		play.Do("wait 0.2");
+		Assert.InRange(bug.transform.position.x - x, 1.5f, 2);
+
+		GameObject shot = ObjectPool.InstantiateObjectInPool(Game.objectsToPool.Bullet, bug.transform.position + new Vector3(0, 1, 0), Quaternion.identity);
+		shot.GetComponent<Gun_Bullet>().damage = 3;
+		shot.GetComponent<Gun_Bullet>().fatalShot = true;
+		play.Do("wait 0.02");
+		Assert.Equal(bug.life - 6, bug.curLife, 3);
+		Assert.False(shot.activeSelf);
+		Assert.Contains(Engine.SceneObjects(), g => g.name == "FatalShot" && g.activeSelf);
+	}
+
+	[Fact]
+	public void BugsHitTheBaseWhichShowsIt()
+	{
+		Play play = Battle();
 		play.Do("wait 22");
 		float life = float.Parse(Host.Control("txt_Life").GetComponent<Text>().text);
 		Assert.InRange(life, 1, 99);
