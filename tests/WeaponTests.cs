@@ -40,6 +40,12 @@ public class WeaponTests
 		AudioSource gui = Game.GetComponents<AudioSource>()[3];
 		Assert.Equal("sw_reload", gui.clip.name);
 		Assert.True(gui.isPlaying);
+
+		// The pooled bombs fall again.
+		int money = Play.Player.money;
+		Drop(play, "Button_swExplosion", Front());
+		play.Do("wait 1.3");
+		Assert.True(Play.Player.money > money);
 	}
 
 	[Fact]

@@ -170,6 +170,14 @@ namespace UnityEngine
 		public void SetTrigger(string name) { triggers.Add(StringToHash(name)); }
 		public bool IsInTransition(int layer) { return false; }
 
+		// An animator starts again from its first state when its object becomes active.
+		internal void Restart()
+		{
+			values.Clear();
+			triggers.Clear();
+			state = null;
+		}
+
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0)
 		{
 			Enter(stateName);

@@ -151,6 +151,7 @@ namespace UnityEngine
 
 		internal static void WakeComponent(Component c)
 		{
+			if (c is Animator a) a.Restart();
 			if (!(c is MonoBehaviour m) || m.destroyed) return;
 			if (!m.awoken) { m.awoken = true; Call(m, "Awake"); }
 			if (m.enabled && !m.onEnableCalled && !m.destroyed && m.go.activeInHierarchy) { m.onEnableCalled = true; Call(m, "OnEnable"); }
