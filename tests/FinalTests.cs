@@ -12,10 +12,10 @@ public class FinalTests
 	[Fact]
 	public void FinalSkipsToTheWindowAndContinuesInEndlessMode()
 	{
-		Play play = Battle(p => p.SetCompanyStage(200));
-		KillWaves(play, true);
-		play.Do("click btn_Continue");
-		Assert.Equal("Final", Engine.activeScene);
+		// Stage 200 won (see BattleTests): the campaign is over.
+		new Play();
+		Play.Player.SetCompanyStage(201);
+		Play play = new Play("Final", keep: true, setup: () => MainMenu.companyFin = MainMenu.gameStarted = true);
 		Assert.DoesNotContain("btn_FinContinue", play.Show());
 
 		play.Do("key");
