@@ -124,8 +124,7 @@ public static class Battle
 
 	static GameObject Ball(string name)
 	{
-		GameObject g = Obj(name, null, typeof(SpriteRenderer), typeof(ParticleSystem), typeof(Enemy_ShootingBall));
-		return g;
+		return Obj(name, null, typeof(SpriteRenderer), typeof(ParticleSystem), typeof(Enemy_ShootingBall));
 	}
 
 	static void Gun(string name, int barrels)
