@@ -15,6 +15,16 @@ public class WeaponTests
 
 	static Enemy Front() { return Game.Enemies.OrderBy(e => e.transform.position.x).First(); }
 
+	// A battle with the property at level 1; the weapon is dropped on the front bug of the first wave.
+	static Play DropOnFront(string property, string button, out Enemy target)
+	{
+		Play play = Battle(p => p.SetPropLevel(p.GetPropByName(property), 1));
+		play.Do("wait 7");
+		target = Front();
+		Drop(play, button, target);
+		return play;
+	}
+
 	static bool Active(string name) { return Engine.SceneObjects().Any(g => g.name == name && g.activeSelf); }
 
 	[Fact]
@@ -71,10 +81,7 @@ public class WeaponTests
 	[Fact]
 	public void CryoBombFreezesAndAFrozenBugShattersOrThaws()
 	{
-		Play play = Battle(p => p.SetPropLevel(p.GetPropByName("Freeze"), 1));
-		play.Do("wait 7");
-		Enemy target = Front();
-		Drop(play, "Button_swFreeze", target);
+		Play play = DropOnFront("Freeze", "Button_swFreeze", out Enemy target);
 		play.Do("wait 1.2");
 		Assert.Equal(Enemy.EnemyState.freeze, target.eState);
 		Assert.Equal(Color.blue, target.GetComponent<SpriteRenderer>().color);
@@ -88,10 +95,7 @@ public class WeaponTests
 		Assert.True(Active("BugExplosionFreeze"));
 		Assert.Equal(Color.white, target.GetComponent<SpriteRenderer>().color);
 
-		play = Battle(p => p.SetPropLevel(p.GetPropByName("Freeze"), 1));
-		play.Do("wait 7");
-		target = Front();
-		Drop(play, "Button_swFreeze", target);
+		play = DropOnFront("Freeze", "Button_swFreeze", out target);
 		play.Do("wait 4");
 		Assert.Equal(Enemy.EnemyState.walking, target.eState);
 		Assert.InRange(target.curLife, 0.1f, 1);
@@ -101,10 +105,7 @@ public class WeaponTests
 	[Fact]
 	public void GasBombDamagesOverTimeAndSlowsDown()
 	{
-		Play play = Battle(p => p.SetPropLevel(p.GetPropByName("Gas"), 1));
-		play.Do("wait 7");
-		Enemy target = Front();
-		Drop(play, "Button_swGas", target);
+		Play play = DropOnFront("Gas", "Button_swGas", out Enemy target);
 		play.Do("wait 0.9");
 		float life = target.curLife, x = target.transform.position.x;
 		play.Do("wait 1");
