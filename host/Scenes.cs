@@ -14,7 +14,6 @@ public static class Scenes
 		GameObject canvas = Obj("Canvas", null, typeof(RectTransform), typeof(Canvas));
 		EnterScene enter = canvas.AddComponent<EnterScene>();
 		enter.loadingScreen = Prefabs.LoadingScreen.transform;
-		Label(canvas.transform, "txt_Title", "Alien Bugs Defender", "title");
 		Btn(canvas.transform, "btn_Enter", "Tap to start", "taptostart", enter.LoadScene);
 	}
 
@@ -60,7 +59,6 @@ public static class Scenes
 
 		mm.gui_mainMenu = Panel(c, "gui_mainMenu");
 		Transform p = mm.gui_mainMenu.transform;
-		Label(p, "txt_GameTitle", "Alien Bugs Defender", "title");
 		Btn(p, "btn_Start", "Start", "start", mm.OnStartGamePressed);
 		Btn(p, "btn_Rate", "Rate", "rate", mm.OnRateGamePressed);
 		Btn(p, "btn_Exit", "Exit", "exit", mm.OnExitPressed);

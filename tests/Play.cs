@@ -14,7 +14,7 @@ public class Play
 {
 	public readonly Host host = new Host();
 	public readonly StringWriter printed = new StringWriter();
-	static readonly string prefs = Path.Combine(Path.GetTempPath(), "abd-tests-" + Environment.ProcessId + ".txt");
+	static readonly string prefs = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId + ".txt");
 
 	// keep: the saved progress of the last run stays (a second run); setup: the test's own calls
 	// on the stand-ins before the game starts.
