@@ -148,6 +148,13 @@ public class Host
 			else if (g.GetComponent<EventTrigger>() != null && (g.GetComponent<Collider2D>()?.enabled ?? true)) controls.Add(name);
 		}
 		foreach (string label in GUI.labels) sb.Append(label + "\n");
+		// The bugs on the field, where `mouse X Y` aims at their middle.
+		foreach (Enemy e in Engine.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Enemy>()).Where(e => e != null))
+		{
+			Vector3 s = Camera.main.WorldToScreenPoint(e.transform.TransformPoint(e.GetComponent<BoxCollider>()?.center ?? Vector3.zero));
+			sb.Append("bug " + e.name.Replace("(Clone)", "") + " at " + Mathf.RoundToInt(s.x) + " " + Mathf.RoundToInt(s.y)
+				+ " life " + Mathf.RoundToInt(e.curLife) + "/" + Mathf.RoundToInt(e.life) + "\n");
+		}
 		sb.Append("controls: " + string.Join(", ", controls) + "\n");
 		return sb.ToString();
 	}

@@ -25,8 +25,11 @@ public class BattleTests
 		Assert.Single(UnityEngine.Object.FindObjectOfType<Gun>().barrel);
 
 		play.Do("wait 4");
-		Enemy target = Game.Enemies.OrderBy(e => e.transform.position.x).First();
-		play.Do(AimAt(target), "down field", "wait 3", "up field");
+		// The front bug as `show` lists it: "bug Bug_101 at X Y life 11/11".
+		string[] front = play.Show().Split('\n').Where(l => l.StartsWith("bug Bug_101 at ")).Select(l => l.Split(' '))
+			.OrderBy(w => int.Parse(w[3])).First();
+		Assert.Matches(@"^\d+/\d+$", front[6]);
+		play.Do("mouse " + front[3] + " " + front[4], "down field", "wait 3", "up field");
 		Assert.InRange(Play.Player.money, 110, 200);
 		Assert.Equal(0, Play.Player.money % 10);
 		Assert.Contains("txt_Money: $" + Play.Player.money, play.Show());
