@@ -29,10 +29,11 @@ public class gui_ComboBox : MonoBehaviour
 		get { return _selectedIndex < 0 ? string.Empty : items[_selectedIndex].text; }
 	}
 
-	// text - the item's text; key - its LanguageKey, so that it re-translates (empty: none).
+	// text - the item's text; key - its LanguageKey, so that it re-translates (empty: none). The
+	// item is named after its key, else its text, so that its name is the same in every language.
 	public void AddItem(string text, string key)
 	{
-		GameObject item = new GameObject(text, typeof(RectTransform), typeof(Text), typeof(Button));
+		GameObject item = new GameObject(key != string.Empty ? key : text, typeof(RectTransform), typeof(Text), typeof(Button));
 		item.transform.SetParent(transform, false);
 		Text label = item.GetComponent<Text>();
 		label.text = text;
@@ -53,8 +54,16 @@ public class gui_ComboBox : MonoBehaviour
 		if (index < 0 || index >= items.Count)
 			return;
 		_selectedIndex = index;
-		if (caption != null)
-			caption.text = items[index].text;
+		if (caption == null)
+			return;
+		caption.text = items[index].text;
+		// The caption re-translates with the selected item's key.
+		LanguageKey itemKey = items[index].GetComponent<LanguageKey>();
+		LanguageKey captionKey = caption.GetComponent<LanguageKey>();
+		if (captionKey == null && itemKey != null)
+			captionKey = caption.gameObject.AddComponent<LanguageKey>();
+		if (captionKey != null)
+			captionKey.key = itemKey != null ? itemKey.key : string.Empty;
 	}
 
 	private void Pick(int index)

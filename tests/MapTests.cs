@@ -164,10 +164,11 @@ public class MapTests
 	public void SettingsAreAppliedAndSaved()
 	{
 		Play play = new Play().ToButtons();
-		play.Do("click btn_Settings", "click tgl_Music", "click tgl_Sound", "click cb_Language/Russian", "click cb_Quality/Low");
+		play.Do("click btn_Settings", "click tgl_Music", "click tgl_Sound", "click cb_Quality/quality_low", "click cb_Language/Russian");
 		string shown = play.Show();
 		Assert.Contains("btn_Upgrades \"Улучшения\"", shown);
-		Assert.Contains("cb_Quality/High \"Высокое\"", shown);
+		Assert.Contains("cb_Quality/quality_high \"Высокое\"", shown);
+		Assert.Contains("txt_Selected: Низкое", shown);
 		Assert.Equal(0, AudioListener.volume);
 		Assert.Equal(2, QualitySettings.masterTextureLimit);
 
@@ -178,6 +179,8 @@ public class MapTests
 		Assert.Contains("tgl_Sound \"Звук выкл.\" [x]", shown);
 		Assert.True(Object.FindObjectOfType<MainMenu>().GetComponent<AudioSource>().mute);
 		Assert.Equal(2, QualitySettings.masterTextureLimit);
+		play.Do("click cb_Quality/quality_medium", "click cb_Language/English");
+		Assert.Contains("txt_Selected: Medium", play.Show());
 	}
 
 	[Fact]
