@@ -75,6 +75,7 @@ public class CustomGUIElement
         toggleGroup = sourceToCopy.toggleGroup;
         toggleState = sourceToCopy.toggleState;
         OnMessage = sourceToCopy.OnMessage;
+        animationController = sourceToCopy.animationController;
         isEnabled = sourceToCopy.isEnabled;
         isActive = sourceToCopy.isActive;
         isLocked = sourceToCopy.isLocked;

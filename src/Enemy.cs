@@ -132,6 +132,7 @@ public class Enemy : MonoBehaviour {
 		curLife = life;
 		curAttackPower = attackPower;
 		curAttackSpeed = attackRate;
+		freezeDamageMult = 1f;
 
 		position = transform.position;
 		Walk (new Vector3 (game.basePosition + (transform.position.x - attackPoint.position.x), transform.position.y, transform.position.z));
@@ -246,7 +247,7 @@ public class Enemy : MonoBehaviour {
 
 	public void Hit2(float damage)
 	{
-		// While frozen, damage is scaled by the freeze multiplier; it resets to 1 on thaw.
+		// While frozen, damage is scaled by the freeze multiplier; it resets to 1 on thaw and on reuse.
 		curLife -= damage * freezeDamageMult;
 		
 		if (curLife <= 0)

@@ -59,7 +59,7 @@ public class EquationParser
 			{
 				parsedResult = UnityEngine.Random.Range(EquationParser.parseMathString(parseLines[0]), EquationParser.parseMathString(parseLines[1]));
 			}
-			result = result.Substring(0, startPos - mathOperation.Length) + parsedResult.ToString() + result.Substring(finishPos + 2, result.Length - finishPos -2);
+			result = result.Substring(0, startPos - mathOperation.Length) + parsedResult.ToString(System.Globalization.CultureInfo.InvariantCulture) + result.Substring(finishPos + 2, result.Length - finishPos -2);
 		}
 		return result;
 	}

@@ -59,13 +59,12 @@ public class GUI_ScrollRectSnapping : MonoBehaviour
 		curItem = itemIndex;
 		if (snappingDirection == SnappingDirection.horizontal)
 		{
-			// Index / (itemsCount - 1): with 5 items, item 2 gives 0.5. itemsCount of 1 divides by
-			// zero.
-			TargetScroll = (float)itemIndex / (float)(itemsCount - 1);
+			// Index / (itemsCount - 1): with 5 items, item 2 gives 0.5; a single item stays at the start.
+			TargetScroll = (float)itemIndex / Mathf.Max(1f, itemsCount - 1);
 		}
 		else
 		{
-			TargetScroll = 1 - (float)itemIndex / (float)(itemsCount - 1);
+			TargetScroll = 1 - (float)itemIndex / Mathf.Max(1f, itemsCount - 1);
 		}
 		snapping = true;
 	}
@@ -76,14 +75,14 @@ public class GUI_ScrollRectSnapping : MonoBehaviour
 		curItem = itemIndex;
 		if (snappingDirection == SnappingDirection.horizontal)
 		{
-			float scroll = (float)itemIndex / (float)(itemsCount - 1);
+			float scroll = (float)itemIndex / Mathf.Max(1f, itemsCount - 1);
 			TargetScroll = scroll;
 			// Also sets the current value, so the next Update snaps straight to it.
 			CurScroll = scroll;
 		}
 		else
 		{
-			float scroll = 1 - (float)itemIndex / (float)(itemsCount - 1);
+			float scroll = 1 - (float)itemIndex / Mathf.Max(1f, itemsCount - 1);
 			TargetScroll = scroll;
 			CurScroll = scroll;
 		}

@@ -654,6 +654,7 @@ public class GameOnLevel : MonoBehaviour {
 	    if (curSWType < 0) return;
 	    
 		SpecWeapons[curSWType].gizmo.SetActive(false);
+		curSWType = -1;
 	}
 	
 	//Applies the special weapon under the active gizmo.
@@ -1057,7 +1058,7 @@ public class GameOnLevel : MonoBehaviour {
                 // to 1, and the result is rounded to whole money.
                 levelBonus = Mathf.RoundToInt(EquationParser.parseMathString(waveMgr.levelBonusEq
                 .Replace("stage", curStage.ToString())
-                .Replace("life", (curPlayerLife / startPlayerLife).ToString())
+                .Replace("life", (curPlayerLife / startPlayerLife).ToString(System.Globalization.CultureInfo.InvariantCulture))
                 ));
 
                 player.SetStage(curStage + 1);
@@ -1069,7 +1070,7 @@ public class GameOnLevel : MonoBehaviour {
             {
                 levelBonus = Mathf.RoundToInt(EquationParser.parseMathString(waveMgr.levelBonusEq
                 .Replace("stage", curStage.ToString())
-                .Replace("life", (curPlayerLife / startPlayerLife).ToString())
+                .Replace("life", (curPlayerLife / startPlayerLife).ToString(System.Globalization.CultureInfo.InvariantCulture))
                 ));
                 player.SetStage(curStage + 1);
                 player.SetMoney(player.money + levelBonus);

@@ -42,6 +42,7 @@ public class Gun_LaserTower: Gun {
 		// Retargets only when the current target is gone or no longer listed; enemies 100 or more
 		// units away are never chosen.
 		if(targetEnemy == null || !game.Enemies.Contains(targetEnemy)) {
+			targetEnemy = null;
 			if(game.Enemies.Count > 0) {
 				float minDist = 100;
 				foreach(Enemy e in game.Enemies) {

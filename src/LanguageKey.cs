@@ -13,8 +13,13 @@ public class LanguageKey : MonoBehaviour {
 	public int defaultFontSize = 30;
 	[HideInInspector]
 	public float defaultFontLineSpacing = 1;
+	private bool recorded = false;
 
-	void Awake() {
+	// LanguageSet also calls this for keys whose objects have not woken yet, so the original text
+	// and metrics are recorded once, before any translation.
+	public void Awake() {
+		if(recorded) return;
+		recorded = true;
 		if(GetComponent<Text>() != null) {
 			Text t = GetComponent<Text>();
 			defaultData = t.text;

@@ -33,22 +33,28 @@ public class LanguageSet : MonoBehaviour {
 	}
 
 	void Awake() {
+		// A scene's own copy, loaded again, gives way to the kept instance.
+		if(_instance != null && _instance != this) {
+			DestroyImmediate(gameObject);
+			return;
+		}
+		_instance = this;
 		DontDestroyOnLoad(gameObject);
 		doc = new XmlDocument();
 		// The file is read from Resources by name; the languages field is not used here.
 		doc.LoadXml(Resources.Load<TextAsset>("Languages").text);
 		AvailableLanguages = new List<string>();
 		Languages = new Dictionary<string, Language>();
-		foreach(XmlNode n in doc.SelectSingleNode("/ABD_Data/Languages")) {
+		foreach(XmlNode n in doc.SelectNodes("/ABD_Data/Languages/*")) {
 			if(n.Attributes["id"] != null) {
 				AvailableLanguages.Add(n.Attributes["id"].Value);
 				float fs = 1;
 				float ls = 1;
 				if(n.Attributes["fontscale"] != null) {
-					fs = float.Parse(n.Attributes["fontscale"].Value);
+					fs = float.Parse(n.Attributes["fontscale"].Value, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				if(n.Attributes["fontLineSpacingScale"] != null) {
-					ls = float.Parse(n.Attributes["fontLineSpacingScale"].Value);
+					ls = float.Parse(n.Attributes["fontLineSpacingScale"].Value, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				// A duplicate language id throws on Add.
 				Languages.Add(n.Attributes["id"].Value, new Language(n.Attributes["id"].Value, fs, ls));
@@ -81,7 +87,7 @@ public class LanguageSet : MonoBehaviour {
 		curData.Clear();
 		// A data entry with no text for the current language shows its own id; a duplicate id
 		// throws on Add.
-		foreach(XmlNode n in doc.SelectSingleNode("/ABD_Data/Data")) {
+		foreach(XmlNode n in doc.SelectNodes("/ABD_Data/Data/*")) {
 			if(n.Attributes["id"] != null) {
 				if(n.SelectSingleNode(currentLanguage) != null) {
 					curData.Add (n.Attributes["id"].Value, n.SelectSingleNode(currentLanguage).InnerText);
@@ -98,6 +104,7 @@ public class LanguageSet : MonoBehaviour {
 		UnityEngine.Object[] keys = Resources.FindObjectsOfTypeAll(typeof(LanguageKey));
 		foreach(LanguageKey lk in keys) {
 			if(lk.key != string.Empty) {
+				lk.Awake();
 				string data = string.Empty;
 				float fontScale = 1;
 				float fontLineSpacingScale = 1;

@@ -135,6 +135,15 @@ public class BattleTests
 		Assert.Contains("txt_CurLevel: 2", play.Show());
 		new Play(keep: true);
 		Assert.Equal(2, Play.Player.stage);
+
+		// Half the life left earns half the life bonus, on a device with a decimal comma too.
+		OnCommaDecimals(() =>
+		{
+			play = Battle();
+			Game.HitBase(50);
+			KillWaves(play);
+			Assert.Contains("txt_WinLifeMoney: 55$", play.Show());
+		});
 	}
 
 	[Fact]

@@ -163,8 +163,10 @@ public class MapTests
 	[Fact]
 	public void SettingsAreAppliedAndSaved()
 	{
-		Play play = new Play().ToButtons();
+		Play play = null;
+		Play.OnCommaDecimals(() => play = new Play().ToButtons());
 		play.Do("click btn_Settings", "click tgl_Music", "click tgl_Sound", "click cb_Quality/quality_low", "click cb_Language/Russian");
+		Assert.Equal(27, Play.Find<Text>("lbl_btn_SettingsClose").fontSize);
 		string shown = play.Show();
 		Assert.Contains("btn_Upgrades \"Улучшения\"", shown);
 		Assert.Contains("cb_Quality/quality_high \"Высокое\"", shown);
@@ -172,8 +174,10 @@ public class MapTests
 		Assert.Equal(0, AudioListener.volume);
 		Assert.Equal(2, QualitySettings.masterTextureLimit);
 
-		play = new Play(keep: true).ToButtons();
-		play.Do("click btn_Settings");
+		play = new Play(keep: true);
+		Play.Player.SetMoney(100000);
+		Play.Player.SetPropLevel(Play.Player.GetPropByName("Push"), 9);
+		play.ToButtons().Do("click btn_Upgrades", "click tn_Push", "click btn_Upgrade", "click btn_Back", "click btn_Settings");
 		shown = play.Show();
 		Assert.Contains("tgl_Music \"Музыка выкл.\" [x]", shown);
 		Assert.Contains("tgl_Sound \"Звук выкл.\" [x]", shown);
@@ -181,6 +185,9 @@ public class MapTests
 		Assert.Equal(2, QualitySettings.masterTextureLimit);
 		play.Do("click cb_Quality/quality_medium", "click cb_Language/English");
 		Assert.Contains("txt_Selected: Medium", play.Show());
+		// A label first shown in Russian gets its own size back in English.
+		play.Do("click btn_SettingsClose", "click btn_Upgrades");
+		Assert.Equal(30, Play.Find<Text>("txt_PushMax").fontSize);
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 // Starts the game through the host for a test, as the program does, on a fresh engine, a fresh
 // PlayerPrefs file and fresh stand-ins.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Facebook.Unity;
@@ -72,6 +73,18 @@ public class Play
 	{
 		Vector3 s = Camera.main.WorldToScreenPoint(e.transform.position + new Vector3(0, 1, 0));
 		return "mouse " + s.x + " " + s.y;
+	}
+
+	// Runs part of a test as on a device whose numbers have a decimal comma.
+	public static void OnCommaDecimals(Action act)
+	{
+		CultureInfo was = CultureInfo.CurrentCulture;
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = " ";
+		CultureInfo.CurrentCulture = comma;
+		try { act(); }
+		finally { CultureInfo.CurrentCulture = was; }
 	}
 
 	// Kills every bug on the field the way a shot does, until the waves (and the boss) are over.

@@ -65,6 +65,7 @@ public class RulesTests
 		float r = EquationParser.parseMathString("Random(2,3)");
 		Assert.InRange(r, 2, 3);
 		Assert.Equal(0, EquationParser.parseMathString("2+*3"));
+		Play.OnCommaDecimals(() => Assert.Equal(3, EquationParser.parseMathString("Min(30,1+1/2)*2")));
 	}
 
 	[Fact]

@@ -94,6 +94,11 @@ public class WeaponTests
 		Assert.False(target.gameObject.activeSelf);
 		Assert.True(Active("BugExplosionFreeze"));
 		Assert.Equal(Color.white, target.GetComponent<SpriteRenderer>().color);
+		// Back from the pool, the bug takes plain damage again.
+		for (int i = 0; i < 60 && !target.gameObject.activeSelf; i++) play.Do("wait 0.5");
+		float life = target.curLife;
+		target.Hit(1);
+		Assert.Equal(life - 1, target.curLife);
 
 		play = DropOnFront("Freeze", "Button_swFreeze", out target);
 		play.Do("wait 4");
