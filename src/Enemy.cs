@@ -86,7 +86,7 @@ public class Enemy : MonoBehaviour {
 	private float freezeDamageMult = 1f;
 
 	private float pushValue = 0f;
-	private float pushValue2 = 0.0f;
+	private float pushLeft = 0.0f;
 	private float pushSpeed = 0.05f;
 		
 	protected virtual void Awake()
@@ -219,14 +219,14 @@ public class Enemy : MonoBehaviour {
 
 	private void UpdateBulletPushing()
 	{
-		if (pushValue2 <= 0.0f || eState != EnemyState.walking && eState != EnemyState.attacking)
+		if (pushLeft <= 0.0f || eState != EnemyState.walking && eState != EnemyState.attacking)
 			return;
 
 		position = transform.position;
-		// Moves 20 × pushValue units/s away from the base until pushValue2 runs out; a push of 0.5
+		// Moves 20 × pushValue units/s away from the base until pushLeft runs out; a push of 0.5
 		// travels about 0.5.
 		position.x += Time.deltaTime / pushSpeed * pushValue;
-		pushValue2 -= Time.deltaTime / pushSpeed * pushValue;
+		pushLeft -= Time.deltaTime / pushSpeed * pushValue;
 		transform.position = position;
 	}
 
@@ -237,7 +237,7 @@ public class Enemy : MonoBehaviour {
 		// to it.
 		if (eState != EnemyState.freeze)
 		{
-			pushValue = pushValue2 = push * pushEffect;
+			pushValue = pushLeft = push * pushEffect;
 		}
 		
 		Hit2 (damage);

@@ -74,7 +74,7 @@ public class Enemy_Boss : Enemy {
 	/// Index of the last action: 0 reposition, 1 attack, 2 summon. The next check starts with the
 	/// action after it.
 	/// </summary>
-	private int i;
+	private int lastAction;
 
 	// Попытка атаковать
 	private bool CheckAttack () {
@@ -83,7 +83,7 @@ public class Enemy_Boss : Enemy {
 			AudioTools.PlayRandomSound (GetComponent<AudioSource>(), AttackSounds);
 			// Sets both the shared action delay and the attack cooldown.
 			lastTimeAction = lastTimeAttack = Time.time;	// Задержка действий и задержка атаки
-			i = 1;
+			lastAction = 1;
 			return true;
 		}
 		return false;
@@ -100,7 +100,7 @@ public class Enemy_Boss : Enemy {
 				AudioTools.PlaySound (GetComponent<AudioSource>(), callEnemiesSound);
 			}
 			lastTimeAction = callEnemieslastTime = Time.time;		// Задержка действий и вызова врагов
-			i = 2;
+			lastAction = 2;
 			return true;
 		}
 		return false;
@@ -121,7 +121,7 @@ public class Enemy_Boss : Enemy {
 			// it is true.
 			Walk (changePositions[curPosIndex]);
 			lastTimeAction = lastChngePosTime = Time.time;		// Задержка действий и смены позиции
-			i = 0;
+			lastAction = 0;
 			return true;
 		}
 		return false;
@@ -136,15 +136,15 @@ public class Enemy_Boss : Enemy {
 			Walk ();
 		if (animator.GetCurrentAnimatorStateInfo(0).IsName ("Idle") && 
 		    (Time.time - lastTimeAction) > delayBtwActions) {
-			if (i == 0) {
+			if (lastAction == 0) {
 				if (!CheckAttack ())
 					if (!CheckCallEnemies ())
 						CheckChangePosition ();
-			} else if (i == 1) {
+			} else if (lastAction == 1) {
 				if (!CheckCallEnemies ())
 					if (!CheckChangePosition ())
 						CheckAttack ();
-			} else if (i == 2) {
+			} else if (lastAction == 2) {
 				if (!CheckChangePosition ())
 					if (!CheckAttack ())
 						CheckCallEnemies ();

@@ -5,10 +5,10 @@ public class ScrollRectStart : MonoBehaviour
 {
     void OnEnable()
     {
-        Invoke("Func", 0.4f);
+        Invoke("ScrollToTop", 0.4f);
     }
 
-    private void Func()
+    private void ScrollToTop()
     {
         GetComponent<ScrollRect>().verticalNormalizedPosition = 1;
     }
