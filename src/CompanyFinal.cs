@@ -54,7 +54,7 @@ public class CompanyFinal : MonoBehaviour
 		AudioListener.volume = 0f;
 		GetComponent<AudioSource>().mute = true;
 		
-		GameObject loadScreen = (GameObject)Instantiate(gui_LoadingScreen);
+		GameObject loadScreen = Instantiate(gui_LoadingScreen);
 		loadScreen.transform.SetParent(transform.parent, false);
 
 		// Continuing restarts endless mode at stage 1.

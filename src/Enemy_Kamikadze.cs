@@ -26,10 +26,8 @@ public class Enemy_Kamikadze : Enemy
 		// Перестаём отображать трейл
 		smokeTrail.Stop();
 		// Отключаем коллайдеры
-		Collider[] array = Colliders;
-		for (int i = 0; i < array.Length; i++)
+		foreach (Collider collider in Colliders)
 		{
-			Collider collider = array[i];
 			collider.enabled = false;
 		}
 		// Убиваем по системе подсчёта врагов

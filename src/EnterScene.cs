@@ -9,7 +9,7 @@ public class EnterScene : MonoBehaviour {
 	public void LoadScene () {
         // Loading screen is parented before the synchronous load, so it is visible for the last
         // frame.
-        Transform loading = (Transform)Instantiate(loadingScreen);
+        Transform loading = Instantiate(loadingScreen);
         
         loading.SetParent(transform, false);
 		SceneManager.LoadScene("MapUpgradeTree");

@@ -107,7 +107,7 @@ public class GUI_Animator : MonoBehaviour
 		screenPosition.z = 0f;
 		// Pivot is a screen fraction, so scaling grows out of the world point; this assumes the
 		// panel covers the full screen.
-		Vector2 newPivot = new Vector2(screenPosition.x / (float)Screen.width, screenPosition.y / (float)Screen.height);
+		Vector2 newPivot = new Vector2(screenPosition.x / Screen.width, screenPosition.y / Screen.height);
 		windowRectTransform.pivot = newPivot;
 	}
 
@@ -135,7 +135,7 @@ public class GUI_Animator : MonoBehaviour
 		if (animType == AnimationType.Animation)
 		{
 			// Deactivates halfway through the Closed state, not at its end.
-			if (!animator.IsInTransition(0) && animator.GetCurrentAnimatorStateInfo(0).IsName("Closed") && animator.GetCurrentAnimatorStateInfo(0).normalizedTime > 0.5f)
+			if (!animator.IsInTransition(0) && animator.GetCurrentAnimatorStateInfo(0).IsName(k_ClosedStateName) && animator.GetCurrentAnimatorStateInfo(0).normalizedTime > 0.5f)
 			{
 				gameObject.SetActive(false);
 			}

@@ -234,7 +234,7 @@ public class GameOnLevel : MonoBehaviour {
         // The integer division gives one level picture per 10 stages, and Repeat wraps after 20
         // pictures. Stages 1-10 load "lvl_01", stage 11 loads "lvl_02", and stage 201 wraps back
         // to "lvl_01".
-        int levelPlaneIndex = (int)Mathf.Repeat((float)((curStage - 1) / 10), 20f);
+        int levelPlaneIndex = (int)Mathf.Repeat((curStage - 1) / 10, 20f);
         levelPlane.sprite = Resources.Load<Sprite>("lvl_" + (levelPlaneIndex + 1).ToString("00"));
 
         // levelParticles needs at least 20 entries; a null entry means that level has no

@@ -143,7 +143,7 @@ public class Gun : MonoBehaviour {
 		if(barrelRotSpeed > 0) {
 			for(int i=0; i<barrel.Length; i++)
 				barrel[i].Rotate(Vector3.forward, Mathf.Sign(i-1) * -barrelRotSpeed * Time.deltaTime);
-			barrelRotSpeed         = Mathf.Lerp(barrelRotSpeed, -0.1f, 2 * Time.deltaTime);;
+			barrelRotSpeed         = Mathf.Lerp(barrelRotSpeed, -0.1f, 2 * Time.deltaTime);
 		}
 	}
 

@@ -60,7 +60,7 @@ public class Gun_LaserTower: Gun {
 			if(targetEnemy.transform.position.x < game.ScreenPositions[2].x) {
 				tapPos3d         = targetEnemy.transform.position + new Vector3(0, 1.5f, 0);
 				tapPos3d.z       = headPos3d.z;
-				tapPos3d.z      += (tapPos3d.y - headPos3d.y)/1f;
+				tapPos3d.z      += (tapPos3d.y - headPos3d.y)/tangentOfRotation;
 				
 				Quaternion targetRotation = Quaternion.LookRotation(tapPos3d - headPos3d, transform.up);
 				gunHead.rotation = Quaternion.Lerp(gunHead.rotation, targetRotation, 8 * Time.deltaTime);

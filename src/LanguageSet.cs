@@ -123,13 +123,13 @@ public class LanguageSet : MonoBehaviour {
 					if(data != string.Empty) {
 						lk.GetComponent<Text>().text = data;
 					}
-					lk.GetComponent<Text>().fontSize = Mathf.RoundToInt((float)lk.defaultFontSize * fontScale);
+					lk.GetComponent<Text>().fontSize = Mathf.RoundToInt(lk.defaultFontSize * fontScale);
 					lk.GetComponent<Text>().lineSpacing = lk.defaultFontLineSpacing * fontLineSpacingScale;
 				} else if(lk.GetComponent<TextMesh>() != null) {
 					if(data != string.Empty) {
 						lk.GetComponent<TextMesh>().text = data;
 					}
-					lk.GetComponent<TextMesh>().fontSize = Mathf.RoundToInt((float)lk.defaultFontSize * fontScale);
+					lk.GetComponent<TextMesh>().fontSize = Mathf.RoundToInt(lk.defaultFontSize * fontScale);
 					lk.GetComponent<TextMesh>().lineSpacing = lk.defaultFontLineSpacing * fontLineSpacingScale;
 				}
 			}

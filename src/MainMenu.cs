@@ -728,7 +728,7 @@ public class MainMenu : MonoBehaviour
 		// mute settings again.
 		AudioListener.volume = 0;
 		GetComponent<AudioSource>().mute = true;
-		GameObject g = Instantiate(gui_LoadingScreenPrefab) as GameObject;
+		GameObject g = Instantiate(gui_LoadingScreenPrefab);
 		g.transform.SetParent(canvas.transform, false);
 		UnityEngine.SceneManagement.SceneManager.LoadScene("GameOnLevel");
 	}

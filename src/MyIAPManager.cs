@@ -12,17 +12,17 @@ public class MyIAPManager : MonoBehaviour, IStoreListener
 		get
 		{ 
 			if(_instance != null)
-				return (MyIAPManager)(_instance);
+				return _instance;
 
 			_instance = (MyIAPManager)FindObjectOfType(typeof(MyIAPManager));
 
 			if(_instance != null)
-				return (MyIAPManager)(_instance);
+				return _instance;
 			
 			GameObject singleton = new GameObject("IAPManager");
 			_instance = (MyIAPManager)singleton.AddComponent(typeof(MyIAPManager));	
 
-			return (MyIAPManager)(_instance);
+			return _instance;
 		}
     }
 
@@ -35,8 +35,6 @@ public class MyIAPManager : MonoBehaviour, IStoreListener
 
 		GameObject singleton = new GameObject("IAPManager");
 		_instance = (MyIAPManager)singleton.AddComponent(typeof(MyIAPManager));	
-
-		return;
 	}
 
     void Start()

@@ -27,7 +27,7 @@ public class ObjectPool : MonoBehaviour
 			pooledObjects[objectToAdd.name] = new List<GameObject>();
 			for(int i = 0; i < count; i++)
 			{
-				GameObject prefabInstance = (GameObject)GameObject.Instantiate(objectToAdd);
+				GameObject prefabInstance = GameObject.Instantiate(objectToAdd);
 				prefabInstance.SetActive(false); 
 				prefabInstance.name = objectToAdd.name;
 				pooledObjects[objectToAdd.name].Add(prefabInstance);
@@ -37,7 +37,7 @@ public class ObjectPool : MonoBehaviour
 		{
 			for(int i = 0; i < count; i++)
 			{
-				GameObject prefabInstance = (GameObject)GameObject.Instantiate(objectToAdd);
+				GameObject prefabInstance = GameObject.Instantiate(objectToAdd);
 				prefabInstance.SetActive(false);
 				prefabInstance.name = objectToAdd.name;
 				pooledObjects[objectToAdd.name].Add(prefabInstance);

@@ -61,7 +61,7 @@ public class Player : MonoBehaviour
 	{
 		get
 		{ 
-			if((_curPlayerInstance == null))
+			if(_curPlayerInstance == null)
 			{
 				_curPlayerInstance = (Player)FindObjectOfType(typeof(Player));
 				if(_curPlayerInstance != null)

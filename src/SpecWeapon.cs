@@ -51,14 +51,12 @@ public class SpecWeapon
 			for (int i = 0; i < 4; i++)
 			{
 				PrefabPositions[i] = new Vector3[1];
-				SW_Weapon weapon = prefab.GetComponent<SW_Weapon>();
-				float radius = weapon.radius;
+				float radius = prefab.GetComponent<SW_Weapon>().radius;
 				gizmo.transform.localScale = new Vector3(radius, radius, radius);
 			}
 			return;
 		}
-		SW_Weapon bombWeapon = prefab.GetComponent<SW_Weapon>();
-		float bombRadius = bombWeapon.radius;
+		float bombRadius = prefab.GetComponent<SW_Weapon>().radius;
 		// Ring radius grows 0.2 * bombRadius per bomb beyond 3. Example: radius 1 and 4 bombs
 		// gives 0.9 + 0.2 = 1.1.
 		float circleRadius = bombRadius - bombRadius * 0.1f + 0.2f * bombRadius * (numOfBombs - 3);
@@ -77,9 +75,9 @@ public class SpecWeapon
 			while (k < bombsToSpawn)
 			{
 				PrefabPositions[j][k].x = circleRadius * Mathf.Cos(k * 360f / bombsToSpawn * Mathf.PI / 180f + 
-					0.017453292f * offset);
+					Mathf.Deg2Rad * offset);
 				PrefabPositions[j][k].y = circleRadius * Mathf.Sin(k * 360f / bombsToSpawn * Mathf.PI / 180f + 
-					0.017453292f * offset);
+					Mathf.Deg2Rad * offset);
 				k++;
 			}
 			GameOnLevel.RandomizeArray<Vector3>(PrefabPositions[j]);

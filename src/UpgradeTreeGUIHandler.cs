@@ -686,7 +686,7 @@ public class UpgradeTreeGUIHandler : MonoBehaviour
 		{
 			targetRect = new Rect(gui.Elements[0].rect.width, 0,
 			                      gui.Elements[0].rect.width,
-			                      gui.Elements[0].rect.height);;
+			                      gui.Elements[0].rect.height);
 		}
 		
 		// The panel is first placed off-screen on the chosen side, then animated to (0,0). fromTop
@@ -736,7 +736,7 @@ public class UpgradeTreeGUIHandler : MonoBehaviour
 		{
 			targetRect = new Rect(gui.Elements[0].rect.width, 0,
 			                      gui.Elements[0].rect.width,
-			                      gui.Elements[0].rect.height);;
+			                      gui.Elements[0].rect.height);
 		}
 		
 		// Hiding leaves the composer enabled until UpdateGUIShowing reaches the off-screen target
