@@ -1,14 +1,10 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public class Enemy_Kamikadze : Enemy
 {
-	// Fields
 	public Transform HitExplosionPrefab;
 
 	public ParticleSystem smokeTrail;
-
-	// Methods
 
 	protected override void Awake()
 	{

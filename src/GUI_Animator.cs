@@ -1,10 +1,8 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 
 public class GUI_Animator : MonoBehaviour
 {
-	// Types
 	public enum AnimationType
 	{
 		Animation,
@@ -18,7 +16,6 @@ public class GUI_Animator : MonoBehaviour
 		Hide
 	}
 
-	// Fields
 	public AnimationType animType;
 
 	public InitGUIState initState;
@@ -47,7 +44,6 @@ public class GUI_Animator : MonoBehaviour
 
 	private float alpharefFloat;
 
-	// Methods
 	private void Awake()
 	{
 		// Animation mode falls back to SimpleAppear when there is no Animator, so Show and Hide

@@ -1,18 +1,15 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 
 [RequireComponent(typeof(ScrollRect))]
 public class GUI_ScrollRectSnapping : MonoBehaviour
 {
-	// Types
 	public enum SnappingDirection
 	{
 		vertical,
 		horizontal
 	}
 
-	// Fields
 	public SnappingDirection snappingDirection;
 
 	public int itemsCount;
@@ -33,7 +30,6 @@ public class GUI_ScrollRectSnapping : MonoBehaviour
 
 	private int curItem;
 
-	// Methods
 	private void Start()
 	{
 		scrollRectComp = GetComponent<ScrollRect>();

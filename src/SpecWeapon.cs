@@ -5,7 +5,6 @@ using UnityEngine.UI;
 [Serializable]
 public class SpecWeapon
 {
-	// Fields
 	public string name;
 
 	public GameObject gizmo;
@@ -41,7 +40,6 @@ public class SpecWeapon
 
 	public static float reloadTime = 1f;
 
-	// Methods
 	public void CalcPositions()
 	{
 		gizmo.gameObject.SetActive(false);
