@@ -1,4 +1,4 @@
-// Jobs 9, 12 and 13: the battle's waves, gun, towers and base; win and defeat; pause.
+// The battle's waves, gun, towers and base; win and defeat; pause.
 using System;
 using System.Linq;
 using UnityEngine;

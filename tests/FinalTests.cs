@@ -1,4 +1,4 @@
-// Jobs 14, 15 and 18: the final scene, endless mode and the small scene scripts.
+// The final scene, endless mode and the small scene scripts.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,5 @@
-// Jobs 1 to 8, 16 and 17: the Enter scene, the main menu and intro, the map, the upgrade tree,
-// settings, shop, share, ads, the debug panel and saved progress, through the host's scenes.
+// The Enter scene, the main menu and intro, the map, the upgrade tree, settings, shop, share, ads,
+// the debug panel and saved progress, through the host's scenes.
 using System.Linq;
 using ChartboostSDK;
 using Facebook.Unity;

@@ -1,4 +1,4 @@
-// The rules the jobs rest on: wave templates, equations, the player's properties and saving, the
+// The rules the game rests on: wave templates, equations, the player's properties and saving, the
 // object pool and the translations.
 using System.Linq;
 using UnityEngine;

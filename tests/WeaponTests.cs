@@ -1,4 +1,4 @@
-// Jobs 10 and 11: the special weapons, the kamikaze and shooting bugs, and the bosses.
+// The special weapons, the kamikaze and shooting bugs, and the bosses.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
